@@ -10,13 +10,10 @@ using VectorDraw.Professional.vdFigures;
 using VectorDraw.Professional.vdObjects;
 using VectorDraw.Professional.vdPrimaries;
 using VectorDraw.Render;
-using gtc.GEO.LOCALSYSTEM;
 using gtc.GEO;
 using LINQtoCSV;
-using OBMENOMessageBoxen;
 using obmeno.Utilities;
 using gtc.VDRAW;
-using obmeno.Properties;
 
 namespace obmeno.Geo
 {

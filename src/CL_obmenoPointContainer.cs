@@ -11,14 +11,11 @@ using VectorDraw.Professional.vdFigures;
 using VectorDraw.Professional.vdObjects;
 using VectorDraw.Professional.vdPrimaries;
 using VectorDraw.Render;
-using gtc.GEO.LOCALSYSTEM;
 using gtc.GEO;
 using System.IO;
 using LINQtoCSV;
-using OBMENOMessageBoxen;
 using obmeno.Utilities;
 using gtc.VDRAW;
-using obmeno.Properties;
 
 namespace obmeno.Geo
 {

@@ -1,9 +1,6 @@
 using gtc.GEO;
-using gtc.GEO.LOCALSYSTEM;
 using LINQtoCSV;
-using OBMENOMessageBoxen;
 using obmeno.Utilities;
-using obmeno.Properties;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -4,39 +4,18 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data;
 using gtc;
-using gtc.Data;
-using gtc.Exceptions;
-using gtc.Binary;
 using gtc.DGM;
-using gtc.Security;
-using gtc.Resources;
-using gtc.Connection;
-using gtc.Logic;
 using gtc.GEO;
-using gtc.Text;
-using gtc.Image;
-using gtc.Utility;
-using gtc.HTML;
-using gtc.Math;
 using gtc.VDRAW;
-using gtc.Web;
-using gtc.Windows;
-using gtc.Utils;
 
 using VectorDraw.Actions;
 using VectorDraw.Geometry;
 using VectorDraw.Professional.ActionUtilities;
-using VectorDraw.Professional.CmdLine;
 using VectorDraw.Professional.Constants;
-using VectorDraw.Professional.dsmCommand;
 using VectorDraw.Professional.vdCollections;
 using VectorDraw.Professional.vdFigures;
 using VectorDraw.Professional.vdObjects;
 using VectorDraw.Professional.vdPrimaries;
-using VectorDraw.Professional.Utilities;
-using VectorDraw.Serialize;
-using VectorDraw.Professional.Dialogs;
-using VDct = VectorDraw.Collections;
 
 using obmeno.Utilities;
 
@@ -238,7 +217,7 @@ namespace obmeno.Geo
                 gtcPointAttr point = new gtcPointAttr(Polyline[i]);
                 strValue = string.Format("#{0}", i + 1);
                 point.m_csPunktnr = strValue;
-                clBreakPoints.Add(new gtcPointAttr(Polyline[i]));
+                clBreakPoints.Add(point);
                 breakLineStrings.Add(strValue);
             }
             breakLineStrings.Add("#1"); // the first point is in the polygon twice (fisrt and last)
@@ -316,7 +295,7 @@ namespace obmeno.Geo
         public void DrawMeasuredPoint(vdDocument VdDocument, CL_obmenoPoint clPointEntry , string csApplicationName, string csTheme)
         {
             if (clPointEntry.Attributes.m_VdHandle != null)
-                gtc.VDRAW.CL_gtcVDRAW.DeleteEntitiy(VdDocument, clPointEntry.Attributes.m_VdHandle);
+                gtc.VDRAW.CL_gtcVDRAW.DeleteEntity(VdDocument, clPointEntry.Attributes.m_VdHandle);
             CL_gtcXData clXdata = new CL_gtcXData(csApplicationName, csTheme, 115);
             clPointEntry.Attributes.m_VdHandle = gtc.VDRAW.CL_gtcVDRAW.CreateSphere(VdDocument, clPointEntry.obmenoPoint, 0.1, this.Attributes.Layername, this.Attributes.gtcColor.SysColor, clXdata);
         }
@@ -355,7 +334,7 @@ namespace obmeno.Geo
             vdHandle _VdHandle = null;
             CL_gtcXData clXData = new CL_gtcXData(csApplicationName, csTheme, (int)eXDataID);
             if (this.Attributes.m_VdHandle != null)
-                gtc.VDRAW.CL_gtcVDRAW.DeleteEntitiy(VdDocument, this.Attributes.m_VdHandle);
+                gtc.VDRAW.CL_gtcVDRAW.DeleteEntity(VdDocument, this.Attributes.m_VdHandle);
             Polyline.Closed = this.Attributes.Closed;
 
             // if no symbol is to be displayed, display the line

@@ -2,34 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using gtc;
-using gtc.Data;
-using gtc.Exceptions;
-using gtc.Binary;
 using gtc.DGM;
-using gtc.Security;
-using gtc.Resources;
-using gtc.Connection;
-using gtc.Logic;
 using gtc.GEO;
-using gtc.Text;
-using gtc.Image;
-using gtc.Utility;
 using VectorDraw.Actions;
 using VectorDraw.Geometry;
 using VectorDraw.Professional.ActionUtilities;
-using VectorDraw.Professional.CmdLine;
 using VectorDraw.Professional.Constants;
-using VectorDraw.Professional.dsmCommand;
 using VectorDraw.Professional.vdCollections;
 using VectorDraw.Professional.vdFigures;
 using VectorDraw.Professional.vdObjects;
 using VectorDraw.Professional.vdPrimaries;
-using VectorDraw.Professional.Utilities;
-using VectorDraw.Serialize;
 
 
-using gtc.MetaData;
-using gtc.Logger;
 using obmeno.Utilities;
 
 namespace obmeno.Geo

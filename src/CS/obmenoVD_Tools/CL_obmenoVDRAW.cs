@@ -287,7 +287,7 @@ namespace obmeno.VD_Tools
         {
             clParameter.m_bDoLinksVomPolygon = !clParameter.m_bDoLinksVomPolygon;
 
-            vdHandle clHndFigure = CreatePoly3DOffset(clVdDocument, clParameter, out clPltPoly);
+            vdHandle clHndFigure = CreatePoly3DOffset(clVdDocument, clParameter, out clPltPoly, clXData);
             return clHndFigure;
         }
 
@@ -335,7 +335,7 @@ namespace obmeno.VD_Tools
 
         public static vdHandle CreatePoly3DOffset(vdDocument clVdDocument, CL_gtcPolyOffsetParameter clParameter, out PolyLine3D clPltPoly)
         {
-            return CL_gtcVDRAW.CreatePoly3DOffset(clVdDocument, clParameter, out clPltPoly, null);
+            return CreatePoly3DOffset(clVdDocument, clParameter, out clPltPoly, null);
         }
 
         public static vdHandle CopyPoly3D(vdDocument clVdDocument, PolyLine3D clPolyLine, string csToLayer, double dPenWidth, int nColorIndex)
