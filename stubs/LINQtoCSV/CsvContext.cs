@@ -23,10 +23,10 @@ namespace LINQtoCSV
     /// </summary>
     public class CsvFileDescription
     {
-        public char SeparatorChar { get; set; } = ',';
-        public bool FirstLineHasColumnNames { get; set; } = true;
+        public char SeparatorChar { get; set; }
+        public bool FirstLineHasColumnNames { get; set; }
         public bool EnforceCsvColumnAttribute { get; set; }
-        public CultureInfo FileCultureInfo { get; set; } = CultureInfo.CurrentCulture;
+        public CultureInfo FileCultureInfo { get; set; }
     }
 
     public class CsvContext

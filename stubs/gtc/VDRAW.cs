@@ -84,7 +84,7 @@ namespace gtc.VDRAW
     public static class CL_gtcVDRAW
     {
         // Farbindex-Tabelle (Standard-CAD-Farben 1..9)
-        private static readonly Color[] s_IndexColors = { Color.Black, Color.FromArgb(255, 0, 0), Color.FromArgb(255, 255, 0), Color.FromArgb(0, 255, 0),
+        private static readonly Color[] s_IndexColors = { Color.FromArgb(255, 0, 0), Color.FromArgb(255, 255, 0), Color.FromArgb(0, 255, 0),
             Color.FromArgb(0, 255, 255), Color.FromArgb(0, 0, 255), Color.FromArgb(255, 0, 255), Color.FromArgb(255, 255, 255),
             Color.FromArgb(128, 128, 128), Color.FromArgb(192, 192, 192) };
 
@@ -300,7 +300,7 @@ namespace gtc.VDRAW
         public static int ColorArgbToIndex(vdDocument clVdDocument, int nArgb)
         {
             Color clColor = Color.FromArgb(nArgb);
-            return Enumerable.Range(1, s_IndexColors.Length - 1).OrderBy(i => Math.Pow(s_IndexColors[i].R - clColor.R, 2)
+            return 1 + Enumerable.Range(0, s_IndexColors.Length).OrderBy(i => Math.Pow(s_IndexColors[i].R - clColor.R, 2)
                 + Math.Pow(s_IndexColors[i].G - clColor.G, 2) + Math.Pow(s_IndexColors[i].B - clColor.B, 2)).First();
         }
 

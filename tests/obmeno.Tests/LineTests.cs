@@ -214,6 +214,7 @@ namespace obmeno.Tests
                 Assert.Equal(new[] { 1.0, 2.0, 3.0 }, clOffset.Polyline.Select(p => p.Z));
                 vdPolyline clPline = d.Figure<vdPolyline>(clOffset.Attributes.m_VdHandle);
                 Assert.Equal("OBMENO_Lines", clPline.Layer.Name);
+                Assert.Equal(1, clPline.PenColor.ColorIndex);
                 Assert.True(d.Data.Check_XData(clPline, eOBMENO_XDataID.LineCalculated, App));
 
                 PolyLine3D clOther;

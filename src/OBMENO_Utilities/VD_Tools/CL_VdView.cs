@@ -9,8 +9,8 @@ namespace obmeno.VD_Tools
     /// </summary>
     public class CL_VdView
     {
-        protected gPoint m_ViewCenter = new gPoint();
-        protected double m_dViewSize;
+        private gPoint m_ViewCenter = new gPoint();
+        private double m_dViewSize;
 
         // merkt sich die Ansicht des aktiven Layouts (csViewName: Name der gemerkten Ansicht)
         public void GetActiveLayOut(vdDocument vdDoc, string csViewName)
