@@ -96,9 +96,15 @@ namespace gtc.VDRAW
             return clFigure;
         }
 
+        // der Layer, angelegt wenn er fehlt
+        private static vdLayer Layer(vdDocument clVdDocument, string csLayer)
+        {
+            return clVdDocument.Layers.FindName(csLayer) ?? clVdDocument.Layers.Add(csLayer);
+        }
+
         private static vdHandle AddFigure(vdDocument clVdDocument, vdFigure clFigure, string csLayer, CL_gtcXData clXData)
         {
-            clFigure.Layer = clVdDocument.Layers.FindName(csLayer) ?? clVdDocument.Layers.Add(csLayer);
+            clFigure.Layer = Layer(clVdDocument, csLayer);
             clVdDocument.ActiveLayOut.Entities.AddItem(clFigure);
             if (clXData != null) clXData.Add_Standard_Obsolete(clFigure);
             return clFigure.Handle;
@@ -126,7 +132,7 @@ namespace gtc.VDRAW
 
         public static void SetActiveLayer(vdDocument clVdDocument, string csLayer)
         {
-            clVdDocument.ActiveLayer = clVdDocument.Layers.FindName(csLayer) ?? clVdDocument.Layers.Add(csLayer);
+            clVdDocument.ActiveLayer = Layer(clVdDocument, csLayer);
         }
 
         public static void HighLightEntity(vdDocument clVdDocument, vdHandle clHandle, bool bHighLight)
