@@ -98,17 +98,19 @@ namespace gtc.DGM
         // Höhe eines Punktes auf der nächsten Bruchkante
         private static double Hoehe(Coordinate c, List<List<Point3D>> liKanten)
         {
-            double dBest = double.MaxValue, dZ = 0.0;
+            Point3D clPunkt = new Point3D(c.X, c.Y, 0.0), clNaechster = null;
+            double dBest = double.MaxValue;
             foreach (List<Point3D> liKante in liKanten)
-                for (int i = 1; i < liKante.Count; i++)
-                {
-                    Point3D a = liKante[i - 1], b = liKante[i];
-                    double dx = b.X - a.X, dy = b.Y - a.Y, dLen2 = dx * dx + dy * dy;
-                    double t = dLen2 > 0.0 ? Math.Max(0.0, Math.Min(1.0, ((c.X - a.X) * dx + (c.Y - a.Y) * dy) / dLen2)) : 0.0;
-                    double dDist = Math.Pow(c.X - a.X - t * dx, 2) + Math.Pow(c.Y - a.Y - t * dy, 2);
-                    if (dDist < dBest) { dBest = dDist; dZ = a.Z + t * (b.Z - a.Z); }
-                }
-            return dZ;
+            {
+                PolyLine3D clKante = new PolyLine3D();
+                clKante.AddRange(liKante);
+                Point3D clFuss = null;
+                int nIndex;
+                bool bOnLine;
+                double dDist = clKante.Distance2D_EX(clPunkt, ref clFuss, out nIndex, out bOnLine);
+                if (dDist < dBest) { dBest = dDist; clNaechster = clFuss; }
+            }
+            return clNaechster.Z;
         }
     }
 }
