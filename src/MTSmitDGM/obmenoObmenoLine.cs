@@ -149,9 +149,9 @@ namespace obmeno.Geo
                     clVdPlineEntry.Flag = VdConstPlineFlag.Closed;
                 else
                     clVdPlineEntry.Flag = VdConstPlineFlag.Open;
-                SetAttributesDescriptionLenghtOrSurface(clVdPlineEntry, clVdDocument);
                 Polyline.Closed = Close;
                 Attributes.Closed = Close;
+                SetAttributesDescriptionLenghtOrSurface(clVdPlineEntry, clVdDocument);
                 clVdPlineEntry.Invalidate(); clVdPlineEntry.Update();
 
             }

@@ -137,8 +137,10 @@ namespace obmeno.Tests
                 clLine.LineClose(d.Doc, true);
                 Assert.True(clLine.Attributes.Closed && clLine.Polyline.Closed);
                 Assert.Equal(VdConstPlineFlag.Closed, clPline.Flag);
+                Assert.Equal(" " + Meter(20 + Math.Sqrt(200)) + "m", clLine.Attributes.Description);
                 clLine.LineClose(d.Doc, false);
                 Assert.Equal(VdConstPlineFlag.Open, clPline.Flag);
+                Assert.Equal(" " + Meter(10 + Math.Sqrt(200)) + "m", clLine.Attributes.Description);
 
                 clLine.ChangeToArea(d.Doc);
                 Assert.True(clLine.Attributes.IsArea);
@@ -179,7 +181,7 @@ namespace obmeno.Tests
                 d.LineManager.AddMeasuredStartOrEndPointToLine(d.Doc, clLine, P(15, 1), false, d.Gully, "", "", App, Theme);
                 Assert.Equal(new double[] { 15, 1, 20, 0, 30, 0, 40, 1 }, XY(clLine.Polyline));
                 d.LineManager.AddMeasuredStartOrEndPointToLine(d.Doc, clLine, P(35, -1), true, d.Gully, "", "", App, Theme);
-                Assert.Equal(new double[] { 15, 1, 20, 0, 35, -1 }, XY(clLine.Polyline));
+                Assert.Equal(new double[] { 15, 1, 20, 0, 30, 0, 35, -1 }, XY(clLine.Polyline));
                 Assert.Equal(XY(clLine.Polyline), XY(d.Figure<vdPolyline>(clLine.Attributes.m_VdHandle)));
             }
         }
@@ -203,7 +205,7 @@ namespace obmeno.Tests
         }
 
         [Fact]
-        public void Offset_BothSidesCarryXData_CopyAndJoin()
+        public void Offset_BothSidesCarryXData_Copy()
         {
             using (Drawing d = new Drawing())
             {

@@ -506,8 +506,9 @@ namespace obmeno.Geo
                       if (clObmenoLine.Polyline.Count == 2) iDist = 1;
                       else
                       {
-                          for (int i = 0, iAnz = clObmenoLine.Polyline.Count - iDist - 1; i < iAnz; i++)
+                          for (int i = 0, iAnz = clObmenoLine.Polyline.Count - iDist - 2; i < iAnz; i++)
                               clObmenoLine.RemovePoint(clObmenoLine.Polyline.Count - 1, clVdDocument);
+                          iDist++;
                       }
                   }
 
