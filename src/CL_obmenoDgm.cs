@@ -1,3 +1,4 @@
+using gtc.VDRAW;
 using VectorDraw.Professional.vdObjects;
 
 namespace obmeno.Geo
@@ -17,9 +18,11 @@ namespace obmeno.Geo
             Attributes.PointNo = csDgmName;
         }
 
-        // Zeichnet den Kopfpunkt mit dem Symbol seines Codes
+        // Zeichnet den Kopfpunkt mit dem Symbol seines Codes; ein schon gezeichneter Kopfpunkt wird gelöscht
         public void Draw(vdDocument clVdDocument, CL_obmenoPointSymbolCollection clPointSymbolCollection, string csApplicationName, string csTheme)
         {
+            if (Attributes.m_VdHandle != null)
+                CL_gtcVDRAW.DeleteEntity(clVdDocument, Attributes.m_VdHandle);
             CL_obmenoPointSymbol clPointSymbol = clPointSymbolCollection.GetItem(Attributes.Code);
             Attributes.Layername = clPointSymbol.Layername;
             Attributes.Scale = clPointSymbol.Scale;

@@ -11,10 +11,8 @@ namespace VectorDraw.Professional.vdFigures
 {
     public class vdInsert : vdFigure
     {
-        public string BlockName { get; set; }
         public gPoint InsertionPoint { get; set; } = new gPoint();
         public double Scale { get; set; } = 1.0;
-        public double Rotation { get; set; }
         // die am Block angezeigte Beschriftung (z.B. die Punktnummer)
         public string Label { get; set; }
 
@@ -29,8 +27,6 @@ namespace VectorDraw.Professional.vdFigures
         public Vertexes VertexList { get; set; } = new Vertexes();
         public VdConstPlineFlag Flag { get; set; }
         public vdHatchProperties HatchProperties { get; set; }
-        public string LineType { get; set; }
-        public double LineTypeScale { get; set; } = 1.0;
 
         public void Reverse() { VertexList.Reverse(); }
 
@@ -99,9 +95,18 @@ namespace VectorDraw.Professional.vdFigures
         public gPoint InsertionPoint { get; set; } = new gPoint();
         public vdImageDef ImageDefinition { get; set; }
         public double Height { get; set; } = 1.0;
-        public double Width { get; set; } = 1.0;
         public double ImageScale { get; set; } = 1.0;
         public VdConstImg Display { get; set; }
+
+        // die Breite folgt aus der Höhe und dem Seitenverhältnis des Bildes
+        public double Width
+        {
+            get
+            {
+                using (System.Drawing.Image clImage = System.Drawing.Image.FromFile(ImageDefinition.FileName))
+                    return Height * clImage.Width / clImage.Height;
+            }
+        }
     }
 
     public class vdViewport : vdFigure

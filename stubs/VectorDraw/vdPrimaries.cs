@@ -79,13 +79,15 @@ namespace VectorDraw.Professional.vdPrimaries
         public double ViewSize { get; set; } = 1.0;
 
         /// <summary>
-        /// Die zuletzt hinzugefügte sichtbare, nicht gelöschte Figur innerhalb von nPickSize Pixeln um den Punkt
+        /// Die nächste sichtbare, nicht gelöschte Figur innerhalb von nPickSize Pixeln um den Punkt,
+        /// bei gleichem Abstand die zuletzt hinzugefügte
         /// </summary>
         public vdFigure GetEntityFromPoint(System.Drawing.Point clPixel, int nPickSize, bool bReserved)
         {
             gPoint clPoint = new gPoint(clPixel.X, clPixel.Y);
-            return Entities.AsEnumerable().Reverse().FirstOrDefault(f => !f.Deleted
-                && f.visibility == vdFigure.VisibilityEnum.Visible && f.Distance2D(clPoint) <= nPickSize);
+            return Entities.AsEnumerable().Reverse().Where(f => !f.Deleted
+                && f.visibility == vdFigure.VisibilityEnum.Visible && f.Distance2D(clPoint) <= nPickSize)
+                .OrderBy(f => f.Distance2D(clPoint)).FirstOrDefault();
         }
     }
 }

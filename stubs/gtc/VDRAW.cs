@@ -117,10 +117,8 @@ namespace gtc.VDRAW
         {
             if (!File.Exists(csFile)) return null;
             vdInsert clInsert = NewFigure<vdInsert>(clVdDocument);
-            clInsert.BlockName = Path.GetFileNameWithoutExtension(csFile);
             clInsert.InsertionPoint = new gPoint(clPoint.X, clPoint.Y, clPoint.Z);
             clInsert.Scale = dScale;
-            clInsert.Rotation = dRotation;
             clInsert.Label = csPointNo;
             return AddFigure(clVdDocument, clInsert, csLayer, clXData);
         }
@@ -159,15 +157,13 @@ namespace gtc.VDRAW
             return AddFigure(clVdDocument, clCircle, csLayer, clXData);
         }
 
-        private static vdHandle CreatePolyline3D(vdDocument clVdDocument, PolyLine3D clPoly, VdConstFill? eFill, double dWidth, string csLayer, vdColor clColor, string csLinetype, int nLinetypeScale, CL_gtcXData clXData)
+        private static vdHandle CreatePolyline3D(vdDocument clVdDocument, PolyLine3D clPoly, VdConstFill? eFill, double dWidth, string csLayer, vdColor clColor, CL_gtcXData clXData)
         {
             vdPolyline clPline = NewFigure<vdPolyline>(clVdDocument);
             foreach (Point3D clPoint in clPoly) clPline.VertexList.Add(new gPoint(clPoint.X, clPoint.Y, clPoint.Z));
             clPline.Flag = clPoly.Closed ? VdConstPlineFlag.PlFlagCLOSE : VdConstPlineFlag.PlFlagOPEN;
             clPline.PenWidth = dWidth;
             clPline.PenColor = clColor;
-            clPline.LineType = csLinetype;
-            clPline.LineTypeScale = nLinetypeScale;
             if (eFill.HasValue)
             {
                 clPline.HatchProperties = new vdHatchProperties { FillMode = eFill.Value };
@@ -179,27 +175,27 @@ namespace gtc.VDRAW
 
         public static vdHandle CreatePolyline3D(vdDocument clVdDocument, PolyLine3D clPoly, VdConstFill eFill, double dWidth, string csLayer, Color clColor, CL_gtcXData clXData)
         {
-            return CreatePolyline3D(clVdDocument, clPoly, eFill, dWidth, csLayer, new vdColor { SystemColor = clColor }, null, 1, clXData);
+            return CreatePolyline3D(clVdDocument, clPoly, eFill, dWidth, csLayer, new vdColor { SystemColor = clColor }, clXData);
         }
 
         public static vdHandle CreatePolyline3D(vdDocument clVdDocument, PolyLine3D clPoly, double dWidth, string csLayer, Color clColor, CL_gtcXData clXData)
         {
-            return CreatePolyline3D(clVdDocument, clPoly, null, dWidth, csLayer, new vdColor { SystemColor = clColor }, null, 1, clXData);
+            return CreatePolyline3D(clVdDocument, clPoly, null, dWidth, csLayer, new vdColor { SystemColor = clColor }, clXData);
         }
 
         public static vdHandle CreatePolyline3D(vdDocument clVdDocument, PolyLine3D clPoly, VdConstFill eFill, double dWidth, string csLayer, Color clColor, string csLinetype, int nLinetypeScale, CL_gtcXData clXData)
         {
-            return CreatePolyline3D(clVdDocument, clPoly, eFill, dWidth, csLayer, new vdColor { SystemColor = clColor }, csLinetype, nLinetypeScale, clXData);
+            return CreatePolyline3D(clVdDocument, clPoly, eFill, dWidth, csLayer, new vdColor { SystemColor = clColor }, clXData);
         }
 
         public static vdHandle CreatePolyline3D(vdDocument clVdDocument, PolyLine3D clPoly, double dWidth, string csLayer, Color clColor, string csLinetype, int nLinetypeScale, CL_gtcXData clXData)
         {
-            return CreatePolyline3D(clVdDocument, clPoly, null, dWidth, csLayer, new vdColor { SystemColor = clColor }, csLinetype, nLinetypeScale, clXData);
+            return CreatePolyline3D(clVdDocument, clPoly, null, dWidth, csLayer, new vdColor { SystemColor = clColor }, clXData);
         }
 
         public static vdHandle CreatePolyline3D(vdDocument clVdDocument, PolyLine3D clPoly, double dPenWidth, string csLayer, int nColorIndex, CL_gtcXData clXData)
         {
-            return CreatePolyline3D(clVdDocument, clPoly, null, dPenWidth, csLayer, new vdColor { ColorIndex = nColorIndex }, null, 1, clXData);
+            return CreatePolyline3D(clVdDocument, clPoly, null, dPenWidth, csLayer, new vdColor { ColorIndex = nColorIndex }, clXData);
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -36,6 +37,9 @@ namespace obmeno.Tests
                 Assert.Equal("OBMENO_PointsDGM", clHead.Layer.Name);
                 Assert.Equal("DGM_1", clHead.Label);
                 Assert.Equal("Gelaende.dgm", clDgm.Attributes.Description);
+                Func<int> CountHeadPoints = () => d.Doc.ActiveLayOut.Entities.OfType<vdInsert>().Count(i => !i.Deleted && i.Label == "DGM_1");
+                d.Data.DrawCloseAndSaveDGM(nKey, "Gelaende.dgm", d.Doc, d.Symbols, App, Theme);
+                Assert.Equal(1, CountHeadPoints());
 
                 string csDgmFile = Path.Combine(d.Dir, "Gelaende.dgm");
                 Assert.NotNull(d.Data.CreateDgm(d.Doc, new CL_gtcDGM_App(), nKey, d.Dir));
@@ -56,7 +60,7 @@ namespace obmeno.Tests
 
                 d.Data.RemoveAndSaveDGM(nKey, d.Doc);
                 Assert.Null(d.Data.DGMs.GetValue(nKey));
-                Assert.True(clHead.Deleted);
+                Assert.Equal(0, CountHeadPoints());
                 Assert.Equal(new[] { nSmall }, clPoint1.KeysOfDedicatedDgms);
                 Assert.Empty(clLine.KeysOfDedicatedDgms);
                 Assert.Equal(0, d.Data.CountDgmPoints(nKey));

@@ -40,6 +40,7 @@ namespace obmeno.Tests
             using (Drawing d = new Drawing())
             {
                 CL_obmenoPoint clPoint = d.MeasurePoint(100, 100, 1);
+                d.MeasurePoint(103, 100, 1);   // später gemessen, 3 m daneben
                 CL_obmenoLine clLine = d.DigitizeLine(P(0, 0), P(50, 0));
                 ForeignLine(d, new gPoint(0, 200), new gPoint(50, 200));
                 CL_obmenoPoint clFound;

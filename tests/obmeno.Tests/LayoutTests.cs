@@ -56,9 +56,13 @@ namespace obmeno.Tests
             vdDocument clDoc = new vdDocument();
             clDoc.ActiveLayOut.ViewCenter = new gPoint(4500050, 5400060, 0);
             clDoc.ActiveLayOut.ViewSize = 30;
-            CL_PlanLayout clLayout = new CL_PlanLayout { Line2 = "Vermessung %%PROJECT%%" };
-
-            Assert.True(clLayout.DefinePrintLayout(clDoc, "Baustelle A"));
+            CL_PlanLayout clLayout = new CL_PlanLayout { Line2 = "Vermessung %%PROJECT%%", Logo_Height = 12 };
+            // ein 40 x 40 Pixel großes Logo neben dem Programm
+            string csLogo = Path.Combine(System.Windows.Forms.Application.StartupPath, "OBMENO-Logo.bmp");
+            using (Bitmap clLogo = new Bitmap(40, 40))
+                clLogo.Save(csLogo, System.Drawing.Imaging.ImageFormat.Bmp);
+            try { Assert.True(clLayout.DefinePrintLayout(clDoc, "Baustelle A")); }
+            finally { File.Delete(csLogo); }
             vdLayout clPrint = clDoc.LayOuts.FindName("OBMENO_Pilot_Layout");
             Assert.Same(clPrint, clDoc.ActiveLayOut);
             vdViewport clViewport = clPrint.Entities.OfType<vdViewport>().Single();
@@ -66,6 +70,7 @@ namespace obmeno.Tests
             Assert.Equal(new[] { 270.0, 170.0, 4500050, 5400060, 30 }, new[] { clViewport.Width, clViewport.Height, clViewport.ViewCenter.x, clViewport.ViewCenter.y, clViewport.ViewSize });
             List<string> liTexts = clPrint.Entities.OfType<vdText>().Select(t => t.TextString).ToList();
             Assert.Equal("Projekt: Baustelle A", liTexts[0]);
+            Assert.Equal(22.0, clPrint.Entities.OfType<vdText>().First().InsertionPoint.x);
             Assert.Equal("Vermessung Baustelle A", liTexts[1]);
             Assert.StartsWith("Stand: ", liTexts[2]);
 
