@@ -85,9 +85,9 @@ namespace VectorDraw.Professional.vdPrimaries
         public vdFigure GetEntityFromPoint(System.Drawing.Point clPixel, int nPickSize, bool bReserved)
         {
             gPoint clPoint = new gPoint(clPixel.X, clPixel.Y);
-            return Entities.AsEnumerable().Reverse().Where(f => !f.Deleted
-                && f.visibility == vdFigure.VisibilityEnum.Visible && f.Distance2D(clPoint) <= nPickSize)
-                .OrderBy(f => f.Distance2D(clPoint)).FirstOrDefault();
+            return Entities.AsEnumerable().Reverse().Where(f => !f.Deleted && f.visibility == vdFigure.VisibilityEnum.Visible)
+                .Select(f => new { clFigure = f, dDist = f.Distance2D(clPoint) }).Where(c => c.dDist <= nPickSize)
+                .OrderBy(c => c.dDist).Select(c => c.clFigure).FirstOrDefault();
         }
     }
 }
