@@ -275,8 +275,8 @@ namespace gtc.VDRAW
                 Point3D a = clPoly[s], b = clPoly[(s + 1) % n];
                 double dLen = a.Distance2D(b), dNx = -(b.Y - a.Y) / dLen * dAbstand, dNy = (b.X - a.X) / dLen * dAbstand;
                 LINE_2D clLine = new LINE_2D();
-                clLine.p1.Set(new Point3D(a.X + dNx, a.Y + dNy, a.Z));
-                clLine.p2.Set(new Point3D(b.X + dNx, b.Y + dNy, b.Z));
+                clLine.p1 = new Point3D(a.X + dNx, a.Y + dNy, a.Z);
+                clLine.p2 = new Point3D(b.X + dNx, b.Y + dNy, b.Z);
                 liOffset.Add(clLine);
             }
 
