@@ -201,7 +201,7 @@ namespace obmeno.Geo
                                                         0.0,
                                                         Attributes.Layername,
                                                         m_XData);
-            Attributes.m_VdHandle = InsertHdl;
+            Point.Attributes.m_VdHandle = InsertHdl;
         }
     }
 }

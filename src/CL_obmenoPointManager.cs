@@ -209,6 +209,7 @@ namespace obmeno.Geo
             m_ObmenoPoint.Attributes.Scale = cl_obmenoPointSymbol.Scale;
             m_ObmenoPoint.Attributes.obmenoXDataID = eOBMENO_XData;
             m_ObmenoPoint.Attributes.Layername = ActualLayername(cl_obmenoPointSymbol.Layername);
+            m_ObmenoPoint.Attributes.Symbol = Path.GetFileName(cl_obmenoPointSymbol.PathRelative_Symbol);
             m_ObmenoPoint.Attributes.Description = ActualDescription();
             m_ObmenoPoint.Attributes.Precision = csPrecision;
             m_ObmenoPoint.Attributes.DeviceInfo = csDevice;

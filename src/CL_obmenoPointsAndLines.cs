@@ -315,6 +315,12 @@ namespace obmeno.Geo
                 }
             }
 
+            foreach (KeyValuePair<int, CL_obmenoLine> entry in m_Lines.LineEntries)
+            {
+                if (entry.Value.KeysOfDedicatedDgms.Contains(nDgmKey))
+                    foreach (gtc.GEO.Point3D clVertex in entry.Value.Polyline) { clPoint.Add(clVertex); nCount += 1; }
+            }
+
             if (nCount > 1)
                 clPoint.Divide(nCount);
 
@@ -558,7 +564,7 @@ namespace obmeno.Geo
             vdHandle clVdHndlFigure = null;
 
             bool b = Select_PointOrLine(clVdDocument, csPrompt, out clPoint, out clLine, out bPointSelected, out clVdHndlFigure);
-            if (!b)
+            if (!b && clVdHndlFigure != null)
             {
                 CL_gtcVDRAW.HighLightEntity(clVdDocument, clVdHndlFigure, false);
                 clVdHndlFigure = null;

@@ -35,7 +35,7 @@ namespace obmeno.Example
             try
             {
                 liKoo = File.ReadAllLines(args[0]).Select(l => l.Split(new[] { ' ', '\t', ';' }, StringSplitOptions.RemoveEmptyEntries)).Where(f => f.Length > 0).ToList();
-                liKoo.ForEach(f => double.Parse(f[3], CultureInfo.InvariantCulture));
+                liKoo.ForEach(f => new Point3D(Number(f[1]), Number(f[2]), Number(f[3])));
             }
             catch (Exception e)
             {

@@ -210,11 +210,12 @@ namespace obmeno.Geo
             List<gtcPointAttr> clBreakPoints = new List<gtcPointAttr>();
             List<string> breakLineStrings = new List<string>();
             string strValue = string.Empty;
-            if (Polyline.Area > 0)
-                Polyline.Invers();
-            for (int i = 0; i < Polyline.Count; i++)
+            PolyLine3D clPolyline = new PolyLine3D(Polyline);
+            if (clPolyline.Area > 0)
+                clPolyline.Invers();
+            for (int i = 0; i < clPolyline.Count; i++)
             {
-                gtcPointAttr point = new gtcPointAttr(Polyline[i]);
+                gtcPointAttr point = new gtcPointAttr(clPolyline[i]);
                 strValue = string.Format("#{0}", i + 1);
                 point.m_csPunktnr = strValue;
                 clBreakPoints.Add(point);
@@ -246,10 +247,10 @@ namespace obmeno.Geo
             if (!String.IsNullOrEmpty(Attributes.Description))
             {
                 int lastindex1 = Attributes.Description.LastIndexOf(" ");
-                if (lastindex1 >= 0)
+                if (lastindex1 >= 0 && Attributes.Description.EndsWith("m²"))
                     Attributes.Description = Attributes.Description.Substring(0, Attributes.Description.LastIndexOf(" "));
                 int lastindex2 = Attributes.Description.LastIndexOf(" ");
-                if (lastindex2 >= 0)
+                if (lastindex2 >= 0 && Attributes.Description.EndsWith("m") && double.TryParse(Attributes.Description.Substring(lastindex2 + 1).TrimEnd('m'), out _))
                     Attributes.Description = Attributes.Description.Substring(0, Attributes.Description.LastIndexOf(" "));
             }
             if (Attributes.IsArea)
@@ -272,10 +273,10 @@ namespace obmeno.Geo
             if (!String.IsNullOrEmpty(Attributes.Description))
             {
                 int lastindex1 = Attributes.Description.LastIndexOf(" ");
-                if (lastindex1 >= 0)
+                if (lastindex1 >= 0 && Attributes.Description.EndsWith("m²"))
                     Attributes.Description = Attributes.Description.Substring(0, Attributes.Description.LastIndexOf(" "));
                 int lastindex2 = Attributes.Description.LastIndexOf(" ");
-                if (lastindex2 >= 0)
+                if (lastindex2 >= 0 && Attributes.Description.EndsWith("m") && double.TryParse(Attributes.Description.Substring(lastindex2 + 1).TrimEnd('m'), out _))
                     Attributes.Description = Attributes.Description.Substring(0, Attributes.Description.LastIndexOf(" "));
             }
             if (Attributes.IsArea)

@@ -225,12 +225,12 @@ namespace obmeno.Geo
         /// </summary>
         public void Draw(vdDocument clVdDocument, string csApplicationName, string csTheme)
         {
-            foreach (int key in m_LinesContainer.Keys)
+            foreach (int key in m_LinesContainer.Keys.ToList())
             {
                 CL_obmenoLine lineEntry = this.GetValue(key);
                 if (lineEntry == null)
                 {
-                    foreach (KeyValuePair<int, CL_obmenoLine> item in m_LinesContainer)
+                    foreach (KeyValuePair<int, CL_obmenoLine> item in m_LinesContainer.ToList())
                     {
                         if (item.Value == lineEntry)
                             m_LinesContainer.Remove(item.Key);

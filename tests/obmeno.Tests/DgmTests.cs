@@ -28,7 +28,7 @@ namespace obmeno.Tests
 
                 Assert.Equal(4, d.Data.CountDgmPoints(nKey));
                 gtc.GEO.Point3D clMid = d.Data.MidPointDgm(nKey);
-                Assert.Equal(new[] { 10.0, 0.0, 1.0 }, new[] { clMid.X, clMid.Y, clMid.Z });
+                Assert.Equal(new[] { 10.0, 0.0, 3.0 }, new[] { clMid.X, clMid.Y, clMid.Z });
 
                 d.Data.DrawCloseAndSaveDGM(nKey, "Gelaende.dgm", d.Doc, d.Symbols, App, Theme);
                 CL_obmenoDgm clDgm = d.Data.DGMs.GetValue(nKey);

@@ -74,6 +74,7 @@ namespace obmeno.Tests
                 Assert.True(bPointSelected);
                 d.Click(25, 200);
                 Assert.False(d.Data.Select_PointOrLine(d.Doc, "", out clFound, out clFoundLine, out bPointSelected, out clHandle));
+                d.Click(25, 200);
                 Assert.Throws<Exception>(() => d.Data.Select_PointOrLine(d.Doc, "", out clFound, out clFoundLine, out bPointSelected));
             }
         }
@@ -167,6 +168,7 @@ namespace obmeno.Tests
             Assert.True(CL_obmenoVDRAW.SchnittpunktEX(clShort, clCross, P(4, 0), 2.0, out clCut));
             Assert.Equal(new[] { 5.0, 0.0, 5.0 }, XYZ(clCut));
             Assert.False(CL_obmenoVDRAW.SchnittpunktEX(clShort, clCross, P(4, 0), 0.5, out clCut));
+            Assert.False(CL_obmenoVDRAW.SchnittpunktEX(clPoly, clCross, P(0, 0), 2.0, out clCut));
         }
 
         [Fact]

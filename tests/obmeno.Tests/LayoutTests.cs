@@ -56,7 +56,7 @@ namespace obmeno.Tests
             vdDocument clDoc = new vdDocument();
             clDoc.ActiveLayOut.ViewCenter = new gPoint(4500050, 5400060, 0);
             clDoc.ActiveLayOut.ViewSize = 30;
-            CL_PlanLayout clLayout = new CL_PlanLayout { Line2 = "Vermessung %%PROJECT%%", Logo_Height = 12 };
+            CL_PlanLayout clLayout = new CL_PlanLayout { Line2 = "Vermessung %%PROJECT%%", Logo_Height = 20, WithLogo = false };
             // ein 40 x 40 Pixel großes Logo neben dem Programm
             string csLogo = Path.Combine(System.Windows.Forms.Application.StartupPath, "OBMENO-Logo.bmp");
             using (Bitmap clLogo = new Bitmap(40, 40))
@@ -67,16 +67,18 @@ namespace obmeno.Tests
             Assert.Same(clPrint, clDoc.ActiveLayOut);
             vdViewport clViewport = clPrint.Entities.OfType<vdViewport>().Single();
             Assert.Same(clViewport, clPrint.ActiveViewPort);
+            Assert.Equal(84.75 + 20 + 2 + 0.5, clViewport.Center.y);   // (170 - 0,5) / 2 + Legende so hoch wie das Logo (20 + 2) + 0,5
             Assert.Equal(new[] { 270.0, 170.0, 4500050, 5400060, 30 }, new[] { clViewport.Width, clViewport.Height, clViewport.ViewCenter.x, clViewport.ViewCenter.y, clViewport.ViewSize });
             List<string> liTexts = clPrint.Entities.OfType<vdText>().Select(t => t.TextString).ToList();
             Assert.Equal("Projekt: Baustelle A", liTexts[0]);
-            Assert.Equal(22.0, clPrint.Entities.OfType<vdText>().First().InsertionPoint.x);
+            Assert.Equal(30.0, clPrint.Entities.OfType<vdText>().First().InsertionPoint.x);
             Assert.Equal("Vermessung Baustelle A", liTexts[1]);
             Assert.StartsWith("Stand: ", liTexts[2]);
 
             Assert.True(clLayout.DefinePrintLayout(clDoc, "Baustelle A"));
             Assert.Single(clDoc.LayOuts);
             Assert.Single(clPrint.Entities.OfType<vdViewport>());
+            Assert.Equal(3, clPrint.Entities.OfType<vdText>().Count());
 
             clLayout.RemovePrintLayout(clDoc);
             Assert.Null(clDoc.LayOuts.FindName("OBMENO_Pilot_Layout"));

@@ -27,6 +27,7 @@ namespace obmeno.Tests
             {
                 d.LineManager.DescriptionText = "Platz";
                 CL_obmenoLine clLine = d.LineManager.StartLine(d.Doc, d.LineSymbol);
+                Assert.Null(d.LineManager.RemoveLastPointOfLine());
                 foreach (Point3D clPoint in new[] { P(0, 0), P(10, 0), P(10, 10) })
                     d.LineManager.AddPointToLine(clPoint, true, d.Gully, "", "", App, Theme);
                 d.LineManager.AddPointToLine(P(0, 10), false, d.Gully, "", "", App, Theme);
@@ -58,6 +59,7 @@ namespace obmeno.Tests
         {
             using (Drawing d = new Drawing())
             {
+                d.LineManager.Layername = "Handlayer";
                 CL_obmenoLine clLine = d.LineManager.StartLine(d.Doc, d.LineSymbol);
                 foreach (Point3D clPoint in new[] { P(0, 0), P(3, 0), P(3, 4) })
                     d.LineManager.AddPointToLine(clPoint, true, d.Gully, "", "", App, Theme);
@@ -66,6 +68,7 @@ namespace obmeno.Tests
                 Assert.Equal(" " + Meter(12) + "m", clLine.Attributes.Description);
 
                 vdPolyline clPline = d.Figure<vdPolyline>(d.LineManager.m_vdHndlDigiPolyLine);
+                Assert.Equal("Handlayer", clPline.Layer.Name);
                 List<vdCircle> liSpheres = clLine.ControlPoints.PointEntries.Values.Select(p => d.Figure<vdCircle>(p.Attributes.m_VdHandle)).ToList();
                 Assert.Equal(3, liSpheres.Count);
                 d.LineManager.CancelLine();
@@ -81,6 +84,7 @@ namespace obmeno.Tests
             {
                 Point3D clCenter = P(100, 200);
                 Point3D[] liOnCircle = new[] { 0.0, 40.0, 90.0 }.Select(a => P(100 + 10 * Math.Cos(a * Math.PI / 180), 200 + 10 * Math.Sin(a * Math.PI / 180))).ToArray();
+                d.LineManager.Layername = "Handlayer";
                 d.LineManager.StartArc(d.Doc, d.LineSymbol, "", "");
                 foreach (Point3D clPoint in liOnCircle) d.LineManager.AddPointToArc(clPoint, d.Gully, "", "");
 
@@ -93,6 +97,7 @@ namespace obmeno.Tests
                 Assert.Equal(XY(new[] { liOnCircle[2] }), XY(clLine.Polyline.Skip(clLine.Polyline.Count - 1)));
                 Assert.All(clLine.Polyline, p => Assert.Equal(10.0, p.Distance2D(clCenter), 6));
                 Assert.Equal(XY(clLine.Polyline), XY(d.Figure<vdPolyline>(clLine.Attributes.m_VdHandle)));
+                Assert.Equal("Handlayer", d.Figure<vdPolyline>(clLine.Attributes.m_VdHandle).Layer.Name);
                 Assert.Equal(3, clLine.ControlPoints.PointEntries.Count);
             }
         }
@@ -120,6 +125,7 @@ namespace obmeno.Tests
         {
             using (Drawing d = new Drawing())
             {
+                d.LineManager.DescriptionText = "Zaun Nord";
                 CL_obmenoLine clLine = d.DigitizeLine(P(0, 0), P(10, 0), P(10, 10), P(0, 10));
                 vdPolyline clPline = d.Figure<vdPolyline>(clLine.Attributes.m_VdHandle);
 
@@ -128,7 +134,7 @@ namespace obmeno.Tests
                 clLine.RemovePoint(2, d.Doc);
                 Assert.Equal(new double[] { 0, 0, 10, 0, 0, 10 }, XY(clLine.Polyline));
                 Assert.Equal(3, clLine.ControlPoints.PointEntries.Count);
-                Assert.Equal(" " + Meter(10 + Math.Sqrt(200)) + "m", clLine.Attributes.Description);
+                Assert.Equal("Zaun Nord " + Meter(10 + Math.Sqrt(200)) + "m", clLine.Attributes.Description);
 
                 clLine.Reverse(d.Doc);
                 Assert.Equal(new double[] { 0, 10, 10, 0, 0, 0 }, XY(clLine.Polyline));
@@ -137,10 +143,10 @@ namespace obmeno.Tests
                 clLine.LineClose(d.Doc, true);
                 Assert.True(clLine.Attributes.Closed && clLine.Polyline.Closed);
                 Assert.Equal(VdConstPlineFlag.Closed, clPline.Flag);
-                Assert.Equal(" " + Meter(20 + Math.Sqrt(200)) + "m", clLine.Attributes.Description);
+                Assert.Equal("Zaun Nord " + Meter(20 + Math.Sqrt(200)) + "m", clLine.Attributes.Description);
                 clLine.LineClose(d.Doc, false);
                 Assert.Equal(VdConstPlineFlag.Open, clPline.Flag);
-                Assert.Equal(" " + Meter(10 + Math.Sqrt(200)) + "m", clLine.Attributes.Description);
+                Assert.Equal("Zaun Nord " + Meter(10 + Math.Sqrt(200)) + "m", clLine.Attributes.Description);
 
                 clLine.ChangeToArea(d.Doc);
                 Assert.True(clLine.Attributes.IsArea);
@@ -151,9 +157,15 @@ namespace obmeno.Tests
                 clLine.TurnOffArea(d.Doc);
                 Assert.False(clLine.Attributes.IsArea);
                 Assert.Null(clPline.HatchProperties);
+                Assert.Equal("Zaun Nord " + Meter(20 + Math.Sqrt(200)) + "m", clLine.Attributes.Description);
 
                 clLine.Update_Z_Value(4);
                 Assert.All(clLine.Polyline.Concat(clLine.ControlPoints.PointEntries.Values.Select(p => p.obmenoPoint)), p => Assert.Equal(4.0, p.Z));
+
+                d.Data.Lines.SetValue(99, null);
+                d.Data.Lines.Draw(d.Doc, App, Theme);
+                Assert.Null(d.Data.Lines.GetValue(99));
+                Assert.False(d.Figure<vdPolyline>(clLine.Attributes.m_VdHandle).Deleted);
             }
         }
 
@@ -211,11 +223,12 @@ namespace obmeno.Tests
             {
                 CL_obmenoLine clLine = d.DigitizeLine(P(0, 0, 1), P(10, 0, 2), P(10, 10, 3));
                 CL_gtcPolyOffsetParameter clParameter = new CL_gtcPolyOffsetParameter { m_clPoly = clLine.Polyline, m_dAbstand = 2, m_bDoLinksVomPolygon = true };
+                d.LineManager.Layername = "Handlayer";
                 CL_obmenoLine clOffset = d.LineManager.CreatePoly3DOffset(d.Doc, d.LineSymbol, clParameter, App, Theme);
                 Assert.Equal(new double[] { 0, 2, 8, 2, 8, 10 }, XY(clOffset.Polyline));
                 Assert.Equal(new[] { 1.0, 2.0, 3.0 }, clOffset.Polyline.Select(p => p.Z));
                 vdPolyline clPline = d.Figure<vdPolyline>(clOffset.Attributes.m_VdHandle);
-                Assert.Equal("OBMENO_Lines", clPline.Layer.Name);
+                Assert.Equal("Handlayer", clPline.Layer.Name);
                 Assert.Equal(1, clPline.PenColor.ColorIndex);
                 Assert.True(d.Data.Check_XData(clPline, eOBMENO_XDataID.LineCalculated, App));
 

@@ -46,6 +46,7 @@ namespace obmeno.Tests
                              new[] { a.PointNo, a.Code, a.Description, a.Precision, a.DeviceInfo, a.Layername });
                 Assert.Equal(0.5, a.Scale);
                 Assert.Equal(Path.GetFileName(d.Gully.PathRelative_Symbol), a.Symbol);
+                Assert.Equal(a.Symbol, d.PointManager.GetNew_obmenoPoint(P(1, 2, 3), d.Gully, "", "", eOBMENO_XDataID.Point).Attributes.Symbol);
 
                 d.PointManager.Layername = "Fest";
                 Assert.Equal("Fest", d.PointManager.GetNew_obmenoPoint(P(1, 2, 3), d.Gully, "", "").Attributes.Layername);
@@ -71,6 +72,7 @@ namespace obmeno.Tests
                 d.Symbols.LoadUserSymbolTableFromFile(csTable, d.Dir);
                 Assert.Equal("UserLayer", d.Symbols.GetItem("RingGreen").Layername);
                 Assert.Equal("OBMENO_PointsRingRed", d.Symbols.GetItem("RingRed").Layername);
+                Assert.Same(d.Symbols.DefaultSymbol, d.Symbols.GetItem("Unbekannt"));
             }
         }
 
@@ -110,6 +112,11 @@ namespace obmeno.Tests
 
                 clPoint.Update(P(11, 21, 6), d.Doc);
                 Assert.Equal(new[] { 11.0, 21.0, 6.0 }, new[] { clInsert.InsertionPoint.x, clInsert.InsertionPoint.y, clInsert.InsertionPoint.z });
+
+                CL_obmenoPoint clControl = d.PointManager.GetNew_ControlPoint(P(12, 22), d.Gully, "", "");
+                clPoint.DrawControlPoint(d.Doc, d.Symbols.FullFilenameByCode("Gully"), App, Theme, clControl, eOBMENO_XDataID.Point);
+                Assert.Same(clInsert, d.Figure<vdInsert>(clPoint.Attributes.m_VdHandle));
+                Assert.Equal(12.0, d.Figure<vdInsert>(clControl.Attributes.m_VdHandle).InsertionPoint.x);
             }
         }
 

@@ -75,7 +75,6 @@ namespace obmeno.VD_Tools
             {
                 sc = clActUtil.getUserPoint(out clPt);
                 clVdDocument.Prompt(null);
-                clVdDocument.osnapMode = eModeSave;
                 CL_gtcVDRAW.SetActiveLayer(clVdDocument, "0");
                 if (sc == StatusCode.Success)
                 {
@@ -89,9 +88,10 @@ namespace obmeno.VD_Tools
                     clVdHndlFigure = clVdFigure.Handle;
                 }
             }
-            catch { }
+            catch { sc = StatusCode.Cancel; }
             finally
             {
+                clVdDocument.osnapMode = eModeSave;
                 if (ePreviewSave == vdRenderGlobalProperties.SelectionPreviewFlags.None)
                     clVdDocument.GlobalRenderProperties.SelectionPreview = ePreviewSave;
             }
@@ -597,10 +597,10 @@ namespace obmeno.VD_Tools
                     {
                         if (gtcIntersection == CLgtcTG.gtcIntersectionPosition.STD_ON)
                         {   // Schnittpunkt existiert
-                            bRetVal = true;
                             double dDist = clSchnittPkt.Distance2D(clReferencePkt);
                             if (dDist < dDistNearest && dDist <= dMaxDistance)
                             {   // den geringsten Abstand zum Bezugspunkt ermitteln
+                                bRetVal = true;
                                 dDistNearest = dDist;
                                 clIntersection.Set(clSchnittPkt);
                                 InterpoliereHoehe(clIntersection, clPolyLine2[nIndex21], clPolyLine2[nIndex22]);
@@ -634,10 +634,13 @@ namespace obmeno.VD_Tools
                 csPointNo = csLayoutList[0];
                 if (Double.TryParse(csLayoutList[1], System.Globalization.NumberStyles.Number, ci, out dCoord))
                     clPoint.X = dCoord;
+                else eRetVal = obmenoResult.ErrorFileFormat;
                 if (Double.TryParse(csLayoutList[2], System.Globalization.NumberStyles.Number, ci, out dCoord))
                     clPoint.Y = dCoord;
+                else eRetVal = obmenoResult.ErrorFileFormat;
                 if (Double.TryParse(csLayoutList[3], System.Globalization.NumberStyles.Number, ci, out dCoord))
                     clPoint.Z = dCoord;
+                else eRetVal = obmenoResult.ErrorFileFormat;
                 if (csLayoutList.Length > 4)
                     csKzSymbol = csLayoutList[4];
             }
@@ -671,29 +674,35 @@ namespace obmeno.VD_Tools
             CL_obmenoPointSymbol item = null;
 
             vdHandle clVdHndInsert = null;
-            while (!clSReader.EndOfStream)
+            try
             {
-                csLine = clSReader.ReadLine();
+                while (!clSReader.EndOfStream)
+                {
+                    csLine = clSReader.ReadLine();
 
-                // zeilenweise im KOO-File befindliche Werte einlesen
-                eSimaConResult = ScanLine_Standard_KOO(csLine, bTrennDeziKomma, out csPointNo, out clPoint, out csKzSymbol);
-                if (eSimaConResult != obmenoResult.Success)
-                    break;
+                    // zeilenweise im KOO-File befindliche Werte einlesen
+                    eSimaConResult = ScanLine_Standard_KOO(csLine, bTrennDeziKomma, out csPointNo, out clPoint, out csKzSymbol);
+                    if (eSimaConResult != obmenoResult.Success)
+                        break;
 
-                item = clSymbolTable.GetItem(csKzSymbol);
-                if (!System.IO.File.Exists(item.FullFilename))
-                {   // die dazugehörige Block-Datei für die Kennziffer (Symbol) existiert nicht
-                    eSimaConResult = obmenoResult.PointSymbolNotFound;
-                    break;
-                }
-                clVdHndInsert = CL_gtcVDRAW.BlockInsert_HDL(clVdDocument, item.FullFilename, clPoint, item.Scale, 0.0, item.Layername, null);
-                if (clVdHndInsert == null)
-                {   // es existiert keine Handle zur eingefügten Block-Datei
-                    eSimaConResult = obmenoResult.ErrorInsertingPoint;
-                    break;
+                    item = clSymbolTable.GetItem(csKzSymbol);
+                    if (!System.IO.File.Exists(item.FullFilename))
+                    {   // die dazugehörige Block-Datei für die Kennziffer (Symbol) existiert nicht
+                        eSimaConResult = obmenoResult.PointSymbolNotFound;
+                        break;
+                    }
+                    clVdHndInsert = CL_gtcVDRAW.BlockInsert_HDL(clVdDocument, item.FullFilename, clPoint, item.Scale, 0.0, item.Layername, null);
+                    if (clVdHndInsert == null)
+                    {   // es existiert keine Handle zur eingefügten Block-Datei
+                        eSimaConResult = obmenoResult.ErrorInsertingPoint;
+                        break;
+                    }
                 }
             }
-            clSReader.Close();  // Datei wieder schließen
+            finally
+            {
+                clSReader.Close();  // Datei wieder schließen
+            }
 
             return eSimaConResult;
         }

@@ -145,7 +145,7 @@ namespace obmeno.VD_Tools
                 double hLegend = WithLine1 ? TextHeight * 1.5 : 0.0;
                 hLegend += WithLine2 ? TextHeight * 1.5 : 0.0;
                 hLegend += WithLine3 ? TextHeight * 0.75 * 1.5 : 0.0;
-                hLegend = WithLogo ? (Math.Max(hLegend, ActualHeightOfLogo)) : hLegend;
+                hLegend = (WithLogo || WithOBMENO_Logo) ? (Math.Max(hLegend, ActualHeightOfLogo)) : hLegend;
                 return hLegend;
             }
         }
@@ -250,6 +250,9 @@ namespace obmeno.VD_Tools
                                         legendFont, blackBrush,
                                         x, y);
             }
+            legendFont.Dispose();
+            if (bMapOBMENO != null) bMapOBMENO.Dispose();
+            if (bMapClient != null) bMapClient.Dispose();
         }
 
         public bool DefinePrintLayout(vdDocument vdDoc,
@@ -307,14 +310,14 @@ namespace obmeno.VD_Tools
                 vdLO.Entities.AddItem(clVP);
                 vdLO.ActiveViewPort = clVP;
 
-                if (WithLogo)
+                if (WithLogo || WithOBMENO_Logo)
                 {
                     string fileName = Path.Combine(Application.StartupPath,
                                                         "OBMENO-Logo.bmp");
                     string fileNameText = Path.Combine(Application.StartupPath,
                                                             "Client-Logo.BMP");
 
-                    if (File.Exists(fileName))
+                    if (WithOBMENO_Logo && File.Exists(fileName))
                     {
                         vdLogo = new vdImage();
 
@@ -330,7 +333,7 @@ namespace obmeno.VD_Tools
                         vdLogo.Display = VdConstImg.VdImgShowNoWipe;
                     }
 
-                    if (File.Exists(fileNameText))
+                    if (WithLogo && File.Exists(fileNameText))
                     {
                         vdLogoOBMENO = new vdImage();
 
@@ -389,27 +392,27 @@ namespace obmeno.VD_Tools
                     clText.Rotation = 0.0;
                     vdDoc.ActiveLayOut.Entities.AddItem(clText);
                 }
-            }
-            if (WithLine3)
-            {
-                ptInsertLegendLine.y -= dTextHeight * 0.75 * 1.5;
+                if (WithLine3)
+                {
+                    ptInsertLegendLine.y -= dTextHeight * 0.75 * 1.5;
 
-                csHelp = ReplaceStdTextVars(Line3, csBaustelle);
-                clVdText = new vdText();
+                    csHelp = ReplaceStdTextVars(Line3, csBaustelle);
+                    clVdText = new vdText();
 
-                clVdText.SetUnRegisterDocument(vdDoc);
-                clVdText.setDocumentDefaults();
+                    clVdText.SetUnRegisterDocument(vdDoc);
+                    clVdText.setDocumentDefaults();
 
-                clVdText.TextString = csHelp;
-                clVdText.InsertionPoint = new gPoint(ptInsertLegendLine.x,
-                                                        ptInsertLegendLine.y,
-                                                        ptInsertLegendLine.z);
-                clVdText.Height = dTextHeight * 0.75;
-                clVdText.PenColor.SystemColor = Color.Black;
-                clVdText.HorJustify = VdConstHorJust.VdTextHorLeft;
-                clVdText.VerJustify = VdConstVerJust.VdTextVerBase;
-                clVdText.Rotation = 0.0;
-                vdDoc.ActiveLayOut.Entities.AddItem(clVdText);
+                    clVdText.TextString = csHelp;
+                    clVdText.InsertionPoint = new gPoint(ptInsertLegendLine.x,
+                                                            ptInsertLegendLine.y,
+                                                            ptInsertLegendLine.z);
+                    clVdText.Height = dTextHeight * 0.75;
+                    clVdText.PenColor.SystemColor = Color.Black;
+                    clVdText.HorJustify = VdConstHorJust.VdTextHorLeft;
+                    clVdText.VerJustify = VdConstVerJust.VdTextVerBase;
+                    clVdText.Rotation = 0.0;
+                    vdDoc.ActiveLayOut.Entities.AddItem(clVdText);
+                }
             }
 
             vdDoc.ActiveLayOut = vdLO;

@@ -147,12 +147,12 @@ namespace obmeno.Geo
              if (m_obmenoCurrentLineSymbol.Linetype != null) 
               m_vdHndlDigiPolyLine = CL_gtcVDRAW.CreatePolyline3D(m_clVdDocument,
               m_obmenoCurrentLine.Polyline,
-              m_obmenoCurrentLineSymbol.Width, m_obmenoCurrentLineSymbol.Layername,
+              m_obmenoCurrentLineSymbol.Width, m_obmenoCurrentLine.Attributes.Layername,
               m_obmenoCurrentLineSymbol.gtcColor.SysColor, 
               m_obmenoCurrentLineSymbol.Linetype, 1, null);
               else m_vdHndlDigiPolyLine = CL_gtcVDRAW.CreatePolyline3D(m_clVdDocument,
               m_obmenoCurrentLine.Polyline,
-              m_obmenoCurrentLineSymbol.Width, m_obmenoCurrentLineSymbol.Layername,
+              m_obmenoCurrentLineSymbol.Width, m_obmenoCurrentLine.Attributes.Layername,
               m_obmenoCurrentLineSymbol.gtcColor.SysColor, null);
           }
           else
@@ -179,8 +179,7 @@ namespace obmeno.Geo
       public Point3D RemoveLastPointOfLine()
       {
           if (m_obmenoCurrentLine.Polyline.Count < 2)
-              return m_obmenoCurrentLine.Polyline[
-                  m_obmenoCurrentLine.Polyline.Count - 1];
+              return m_obmenoCurrentLine.Polyline.LastOrDefault();
 
           Point3D clLastPoint = m_obmenoCurrentLine.Polyline[
                  m_obmenoCurrentLine.Polyline.Count - 1];
@@ -377,12 +376,12 @@ namespace obmeno.Geo
             vdHandle hndlPolyline = null;
             if (m_obmenoCurrentLineSymbol.Linetype != null)
                hndlPolyline = CL_gtcVDRAW.CreatePolyline3D(m_clVdDocument, polyArc,
-                  m_obmenoCurrentLineSymbol.Width, m_obmenoCurrentLineSymbol.Layername,
+                  m_obmenoCurrentLineSymbol.Width, m_obmenoCurrentLine.Attributes.Layername,
                   m_obmenoCurrentLineSymbol.gtcColor.SysColor,
                   m_obmenoCurrentLineSymbol.Linetype, 1, clXData);
             else
                hndlPolyline = CL_gtcVDRAW.CreatePolyline3D(m_clVdDocument, polyArc,
-                  m_obmenoCurrentLineSymbol.Width, m_obmenoCurrentLineSymbol.Layername,
+                  m_obmenoCurrentLineSymbol.Width, m_obmenoCurrentLine.Attributes.Layername,
                   m_obmenoCurrentLineSymbol.gtcColor.SysColor, clXData);
 
             m_obmenoCurrentLine.Polyline = polyArc;
@@ -532,7 +531,7 @@ namespace obmeno.Geo
           PolyLine3D clOutPoly;
           int iColorIndex = CL_gtcVDRAW.ColorArgbToIndex(clVdDocument, clLineSymbol.gtcColor.Argb);
           clOffsetParameter.m_dPenWidth = clLineSymbol.Width;
-          clOffsetParameter.m_csLayer = clLineSymbol.Layername;
+          clOffsetParameter.m_csLayer = ActualLayername(clLineSymbol.Layername);
           clOffsetParameter.m_nColorIndex = iColorIndex;
           CL_gtcXData clXData = new CL_gtcXData(csApplicationName, csTheme, 220);
           vdHandle clPolyLine3dHandle = CL_obmenoVDRAW.CreatePoly3DOffset(clVdDocument, clOffsetParameter,

@@ -208,9 +208,9 @@ namespace obmeno.Geo
             clPointSymbol = null;
             if (UserSymbolTableExists)
             {
-                clPointSymbol = UserSymbolTable.GetItemOrNull(csCode);
+                clPointSymbol = UserSymbolTable.GetItemOrNull_Symbol(csCode);
             }
-            if (clPointSymbol == null) clPointSymbol = GetItemOrNull(csCode);
+            if (clPointSymbol == null) clPointSymbol = GetItemOrNull_Symbol(csCode);
             if (clPointSymbol != null) return true;
 
             if (UserSymbolTableExists) clPointSymbol = UserSymbolTable.DefaultSymbol;
@@ -327,6 +327,7 @@ namespace obmeno.Geo
 
             UserSymbolTable = new CL_obmenoPointSymbolCollection();
             UserSymbolTable.Items.Clear();
+            UserSymbolTable.DefaultSymbol = this.DefaultSymbol;
 
             using (System.IO.StreamReader file = new System.IO.StreamReader(csPointSymbolFile))
             {
