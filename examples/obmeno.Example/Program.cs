@@ -32,10 +32,11 @@ namespace obmeno.Example
 
             // Punktdatei im KOO-Format: Nummer, X, Y, Z, Code (getrennt durch Leerzeichen, Tabulator oder ';')
             List<string[]> liKoo;
+            List<Point3D> liPoints;
             try
             {
                 liKoo = File.ReadAllLines(args[0]).Select(l => l.Split(new[] { ' ', '\t', ';' }, StringSplitOptions.RemoveEmptyEntries)).Where(f => f.Length > 0).ToList();
-                liKoo.ForEach(f => new Point3D(Number(f[1]), Number(f[2]), Number(f[3])));
+                liPoints = liKoo.Select(f => new Point3D(Number(f[1]), Number(f[2]), Number(f[3]))).ToList();
             }
             catch (Exception e)
             {
@@ -63,15 +64,14 @@ namespace obmeno.Example
 
             // jeden Punkt messen, zeichnen und speichern
             int nDgmKey = clData.AddDGM();
-            List<Point3D> liPoints = new List<Point3D>();
-            foreach (string[] liFields in liKoo)
+            for (int i = 0; i < liKoo.Count; i++)
             {
-                Point3D clPoint = new Point3D(Number(liFields[1]), Number(liFields[2]), Number(liFields[3]));
+                string[] liFields = liKoo[i];
+                Point3D clPoint = liPoints[i];
                 string csCode = liFields.Length > 4 ? liFields[4] : "Default";
                 CL_obmenoPoint clObmenoPoint = clPointManager.GetNew_obmenoPoint(clPoint, clSymbols.GetItem(csCode), "0.01", "Beispiel");
                 clObmenoPoint.KeysOfDedicatedDgms.Add(nDgmKey);
                 clData.DrawAddAndSave(clObmenoPoint, clDoc, clSymbols.FullFilenameByCode(csCode), App, Theme);
-                liPoints.Add(clPoint);
                 Console.WriteLine("Punkt {0}: {1} {2} {3}", clObmenoPoint.Attributes.PointNo, clObmenoPoint.X2String, clObmenoPoint.Y2String, clObmenoPoint.Z2String);
             }
 

@@ -145,7 +145,7 @@ namespace obmeno.VD_Tools
                 double hLegend = WithLine1 ? TextHeight * 1.5 : 0.0;
                 hLegend += WithLine2 ? TextHeight * 1.5 : 0.0;
                 hLegend += WithLine3 ? TextHeight * 0.75 * 1.5 : 0.0;
-                hLegend = (WithLogo || WithOBMENO_Logo) ? (Math.Max(hLegend, ActualHeightOfLogo)) : hLegend;
+                hLegend = Math.Max(hLegend, ActualHeightOfLogo);
                 return hLegend;
             }
         }
