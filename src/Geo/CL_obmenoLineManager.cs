@@ -574,17 +574,17 @@ namespace obmeno.Geo
           clObmenoLine.Polyline = clPolyline1;
           if (clObmenoLine1 != null)
           {
-              foreach (int code in clObmenoLine1.ControlPoints.PointEntries.Keys)
+              foreach (int nKey in clObmenoLine1.ControlPoints.PointEntries.Keys)
               {
-                  CL_obmenoPoint clObmenoPoint = clObmenoLine1.ControlPoints.GetValue(code);
+                  CL_obmenoPoint clObmenoPoint = clObmenoLine1.ControlPoints.GetValue(nKey);
                   clObmenoLine.ControlPoints.Add(clObmenoPoint);
               }
           }
           if (clObmenoLine2 != null)
           {
-              foreach (int code in clObmenoLine2.ControlPoints.PointEntries.Keys)
+              foreach (int nKey in clObmenoLine2.ControlPoints.PointEntries.Keys)
               {
-                  CL_obmenoPoint clObmenoPoint = clObmenoLine2.ControlPoints.GetValue(code);
+                  CL_obmenoPoint clObmenoPoint = clObmenoLine2.ControlPoints.GetValue(nKey);
                   clObmenoLine.ControlPoints.Add(clObmenoPoint);
               }
           }

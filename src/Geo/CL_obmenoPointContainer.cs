@@ -191,14 +191,14 @@ namespace obmeno.Geo
         {
             foreach (int nKey in m_PointsContainer.Keys.ToList())
             {
-                CL_obmenoPoint CLmtsPoint = GetValue(nKey);
+                CL_obmenoPoint clObmenoPoint = GetValue(nKey);
 
-                if (CLmtsPoint == null)
+                if (clObmenoPoint == null)
                 {
                     // delete points with invalid key or where key is not linked to a valid CL_ObmenoPoint
                     foreach (KeyValuePair<int, CL_obmenoPoint> m_pKeyValuePair in m_PointsContainer.ToList())
                     {
-                        if (m_pKeyValuePair.Value == CLmtsPoint)
+                        if (m_pKeyValuePair.Value == clObmenoPoint)
                             m_PointsContainer.Remove(m_pKeyValuePair.Key);
                     }
                 }
@@ -206,18 +206,18 @@ namespace obmeno.Geo
                 {
                     string m_sPointSymbolFilename = string.Empty;
 
-                    if (!String.IsNullOrEmpty(CLmtsPoint.Attributes.Symbol) && File.Exists(clPointSymbolCollection.FullFilenameBySymbol(CLmtsPoint.Attributes.Symbol)))
-                        m_sPointSymbolFilename = clPointSymbolCollection.FullFilenameBySymbol(CLmtsPoint.Attributes.Symbol);
+                    if (!String.IsNullOrEmpty(clObmenoPoint.Attributes.Symbol) && File.Exists(clPointSymbolCollection.FullFilenameBySymbol(clObmenoPoint.Attributes.Symbol)))
+                        m_sPointSymbolFilename = clPointSymbolCollection.FullFilenameBySymbol(clObmenoPoint.Attributes.Symbol);
                     else
-                        m_sPointSymbolFilename = clPointSymbolCollection.FullFilenameByCode(CLmtsPoint.Attributes.Code);
+                        m_sPointSymbolFilename = clPointSymbolCollection.FullFilenameByCode(clObmenoPoint.Attributes.Code);
 
-                    CLmtsPoint.Draw(clVdDocument,
+                    clObmenoPoint.Draw(clVdDocument,
                                     @m_sPointSymbolFilename,
                                     csApplicationName,
                                     csTheme);
 
-                    if (clPointManager != null && !clPointManager.m_UsedPointNo.Contains(CLmtsPoint.Attributes.PointNo))
-                        clPointManager.m_UsedPointNo.Add(CLmtsPoint.Attributes.PointNo); // list was not updated if the point has the default pointNo
+                    if (clPointManager != null && !clPointManager.m_UsedPointNo.Contains(clObmenoPoint.Attributes.PointNo))
+                        clPointManager.m_UsedPointNo.Add(clObmenoPoint.Attributes.PointNo); // list was not updated if the point has the default pointNo
                 }
             }
         }
@@ -226,21 +226,21 @@ namespace obmeno.Geo
         {
             foreach (int nKey in m_PointsContainer.Keys)
             {
-                CL_obmenoPoint CLmtsPoint = GetValue(nKey);
+                CL_obmenoPoint clObmenoPoint = GetValue(nKey);
 
                 string m_sPointSymbolFilename = string.Empty;
-                if (String.IsNullOrEmpty(CLmtsPoint.Attributes.Symbol))
-                    m_sPointSymbolFilename = clPointSymbolCollection.FullFilenameByCode(CLmtsPoint.Attributes.Code);
+                if (String.IsNullOrEmpty(clObmenoPoint.Attributes.Symbol))
+                    m_sPointSymbolFilename = clPointSymbolCollection.FullFilenameByCode(clObmenoPoint.Attributes.Code);
                 else
-                    m_sPointSymbolFilename = clPointSymbolCollection.FullFilenameBySymbol(CLmtsPoint.Attributes.Symbol);
+                    m_sPointSymbolFilename = clPointSymbolCollection.FullFilenameBySymbol(clObmenoPoint.Attributes.Symbol);
 
-                CLmtsPoint.Draw(clVdDocument,
+                clObmenoPoint.Draw(clVdDocument,
                                 @m_sPointSymbolFilename,
                                 csApplicationName,
                                 csTheme);
 
-                if (clPointManager != null && !clPointManager.m_UsedPointNo.Contains(CLmtsPoint.Attributes.PointNo))
-                    clPointManager.m_UsedPointNo.Add(CLmtsPoint.Attributes.PointNo); // list was not updated if the point has the default pointNo
+                if (clPointManager != null && !clPointManager.m_UsedPointNo.Contains(clObmenoPoint.Attributes.PointNo))
+                    clPointManager.m_UsedPointNo.Add(clObmenoPoint.Attributes.PointNo); // list was not updated if the point has the default pointNo
             }
         }
     }

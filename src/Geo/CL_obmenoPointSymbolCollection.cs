@@ -321,7 +321,7 @@ namespace obmeno.Geo
         {
             string csLine = string.Empty;
             string[] strArray = null;
-            System.IFormatProvider provider1 = System.Globalization.CultureInfo.GetCultureInfo("en-US");
+            System.IFormatProvider provider = System.Globalization.CultureInfo.GetCultureInfo("en-US");
             int iLine = 1;
             bool bRootPathOK = false;
 
@@ -354,7 +354,7 @@ namespace obmeno.Geo
                         csCode = strArray[0].Trim().Trim(new char[] { '"' });
                         csSymbolFile = strArray[1].Trim().Trim(new char[] { '"' });
                         dScale = 1.0;
-                        if (!double.TryParse(strArray[2].Trim(), System.Globalization.NumberStyles.Float, provider1, out dScale)) dScale = 1.0;
+                        if (!double.TryParse(strArray[2].Trim(), System.Globalization.NumberStyles.Float, provider, out dScale)) dScale = 1.0;
                         csLayer = strArray[3].Trim().Trim(new char[] { '"' });
                     }
                     else if (strArray.Length == 5)
@@ -363,7 +363,7 @@ namespace obmeno.Geo
                         csSymbolFile = strArray[1].Trim().Trim(new char[] { '"' });
                         csPicFile = strArray[2].Trim().Trim(new char[] { '"' });
                         dScale = 1.0;
-                        if (!double.TryParse(strArray[3].Trim(), System.Globalization.NumberStyles.Float, provider1, out dScale)) dScale = 1.0;
+                        if (!double.TryParse(strArray[3].Trim(), System.Globalization.NumberStyles.Float, provider, out dScale)) dScale = 1.0;
                         csLayer = strArray[4].Trim().Trim(new char[] { '"' });
                     }
                     else continue;

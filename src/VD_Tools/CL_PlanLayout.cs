@@ -182,7 +182,7 @@ namespace obmeno.VD_Tools
 
             string fileNameOBMENO_Logo = Path.Combine(Application.StartupPath,
                                                             "OBMENO-Logo.bmp");
-            string fileNameClInt_Logo = Path.Combine(Application.StartupPath,
+            string fileNameClient_Logo = Path.Combine(Application.StartupPath,
                                                         "Client-Logo.BMP");
 
             clGraphics.PageUnit = GraphicsUnit.Millimeter;
@@ -202,11 +202,11 @@ namespace obmeno.VD_Tools
                 catch
                 { }
             }
-            if (!string.IsNullOrEmpty(fileNameClInt_Logo))
+            if (!string.IsNullOrEmpty(fileNameClient_Logo))
             {
                 try
                 {
-                    bMapClient = new Bitmap(fileNameClInt_Logo);
+                    bMapClient = new Bitmap(fileNameClient_Logo);
                 }
                 catch
                 { }
@@ -294,10 +294,10 @@ namespace obmeno.VD_Tools
                 gPoint ptCenter = new gPoint(Width * 0.5,
                                                 (Height - yBlockShift) * 0.5 + ySpacing,
                                                 0.0);
-                gPoint ptLogo = new gPoint(5.0, 0, 0);
-                gPoint ptTextLogoOBMENO = new gPoint(Logo_PositionX, Logo_PositionY, 0.0);
-                vdImage vdLogo = null;
+                gPoint ptLogoOBMENO = new gPoint(5.0, 0, 0);
+                gPoint ptLogoClient = new gPoint(Logo_PositionX, Logo_PositionY, 0.0);
                 vdImage vdLogoOBMENO = null;
+                vdImage vdLogoClient = null;
                 vdText clText = null;
                 vdViewport clVP = new vdViewport();
 
@@ -312,39 +312,39 @@ namespace obmeno.VD_Tools
 
                 if (WithLogo || WithOBMENO_Logo)
                 {
-                    string fileName = Path.Combine(Application.StartupPath,
+                    string fileNameOBMENO_Logo = Path.Combine(Application.StartupPath,
                                                         "OBMENO-Logo.bmp");
-                    string fileNameText = Path.Combine(Application.StartupPath,
+                    string fileNameClient_Logo = Path.Combine(Application.StartupPath,
                                                             "Client-Logo.BMP");
 
-                    if (WithOBMENO_Logo && File.Exists(fileName))
-                    {
-                        vdLogo = new vdImage();
-
-                        vdLogo.SetUnRegisterDocument(vdDoc);
-                        vdLogo.setDocumentDefaults();
-                        vdLogo.InsertionPoint = new gPoint(ptLogo);
-                        vdLogo.ImageDefinition = vdDoc.Images.Add(fileName);
-                        vdLogo.Height = Logo_Height;
-                        vdLogo.ImageScale = (vdLogo.ImageScale / vdLogo.Height) * Logo_Height;
-                        vdLO.Entities.AddItem(vdLogo);
-
-                        ptInsertLegendLine.x += vdLogo.Width + 5;
-                        vdLogo.Display = VdConstImg.VdImgShowNoWipe;
-                    }
-
-                    if (WithLogo && File.Exists(fileNameText))
+                    if (WithOBMENO_Logo && File.Exists(fileNameOBMENO_Logo))
                     {
                         vdLogoOBMENO = new vdImage();
 
                         vdLogoOBMENO.SetUnRegisterDocument(vdDoc);
                         vdLogoOBMENO.setDocumentDefaults();
-                        vdLogoOBMENO.InsertionPoint = new gPoint(ptTextLogoOBMENO);
-                        vdLogoOBMENO.ImageDefinition = vdDoc.Images.Add(fileNameText);
+                        vdLogoOBMENO.InsertionPoint = new gPoint(ptLogoOBMENO);
+                        vdLogoOBMENO.ImageDefinition = vdDoc.Images.Add(fileNameOBMENO_Logo);
                         vdLogoOBMENO.Height = Logo_Height;
                         vdLogoOBMENO.ImageScale = (vdLogoOBMENO.ImageScale / vdLogoOBMENO.Height) * Logo_Height;
                         vdLO.Entities.AddItem(vdLogoOBMENO);
-                        vdLogoOBMENO.Display = VdConstImg.VdImgShowTransparent;
+
+                        ptInsertLegendLine.x += vdLogoOBMENO.Width + 5;
+                        vdLogoOBMENO.Display = VdConstImg.VdImgShowNoWipe;
+                    }
+
+                    if (WithLogo && File.Exists(fileNameClient_Logo))
+                    {
+                        vdLogoClient = new vdImage();
+
+                        vdLogoClient.SetUnRegisterDocument(vdDoc);
+                        vdLogoClient.setDocumentDefaults();
+                        vdLogoClient.InsertionPoint = new gPoint(ptLogoClient);
+                        vdLogoClient.ImageDefinition = vdDoc.Images.Add(fileNameClient_Logo);
+                        vdLogoClient.Height = Logo_Height;
+                        vdLogoClient.ImageScale = (vdLogoClient.ImageScale / vdLogoClient.Height) * Logo_Height;
+                        vdLO.Entities.AddItem(vdLogoClient);
+                        vdLogoClient.Display = VdConstImg.VdImgShowTransparent;
                     }
                 }
 
