@@ -372,7 +372,7 @@ namespace obmeno.Geo
          {
             m_vdArc.HighLight = false;
             PolyLine3D polyArc = CL_gtcVDRAW.GetPolyVekFromEntity(m_vdArc, false);
-            CL_gtcXData clXData = new CL_gtcXData(csApplicationName, csTheme, 210);
+            CL_gtcXData clXData = new CL_gtcXData(csApplicationName, csTheme, (int)eOBMENO_XDataID.Line);
             vdHandle hndlPolyline = null;
             if (m_obmenoCurrentLineSymbol.Linetype != null)
                hndlPolyline = CL_gtcVDRAW.CreatePolyline3D(m_clVdDocument, polyArc,
@@ -533,7 +533,7 @@ namespace obmeno.Geo
           clOffsetParameter.m_dPenWidth = clLineSymbol.Width;
           clOffsetParameter.m_csLayer = ActualLayername(clLineSymbol.Layername);
           clOffsetParameter.m_nColorIndex = iColorIndex;
-          CL_gtcXData clXData = new CL_gtcXData(csApplicationName, csTheme, 220);
+          CL_gtcXData clXData = new CL_gtcXData(csApplicationName, csTheme, (int)eOBMENO_XDataID.LineCalculated);
           vdHandle clPolyLine3dHandle = CL_obmenoVDRAW.CreatePoly3DOffset(clVdDocument, clOffsetParameter,
                        out clOutPoly, clXData);
           if (clPolyLine3dHandle != null)

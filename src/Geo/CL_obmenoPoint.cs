@@ -156,7 +156,7 @@ namespace obmeno.Geo
         // Draw a VD-Block to the Display
         public void Draw(vdDocument clVdDocument, string csBlockPktSymbol, string csApplicationName, string csTheme)
         {
-            CL_gtcXData m_XData = new CL_gtcXData(csApplicationName, csTheme, 100);
+            CL_gtcXData m_XData = new CL_gtcXData(csApplicationName, csTheme, (int)eOBMENO_XDataID.Point);
 
             vdHandle InsertHdl = null;
             if (!String.IsNullOrWhiteSpace(Attributes.PointNo))
@@ -181,7 +181,7 @@ namespace obmeno.Geo
 
         public void DrawControlPoint(vdDocument clVdDocument, string csBlockPktSymbol, string csApplicationName, string csTheme, CL_obmenoPoint Point, eOBMENO_XDataID xData)
         {
-            CL_gtcXData m_XData = new CL_gtcXData(csApplicationName, csTheme, 100);
+            CL_gtcXData m_XData = new CL_gtcXData(csApplicationName, csTheme, (int)eOBMENO_XDataID.Point);
 
             vdHandle InsertHdl = null;
             if (!String.IsNullOrWhiteSpace(Attributes.PointNo))
