@@ -72,8 +72,7 @@ namespace obmeno.Geo
 
       public string ActualLayername(string csStandardLayername)
       {
-          string csActLayer = m_bLayer_Auto ? csStandardLayername : m_csLayername;
-          return csActLayer;
+          return m_bLayer_Auto ? csStandardLayername : m_csLayername;
       }
 
       #endregion
@@ -102,8 +101,7 @@ namespace obmeno.Geo
 
       public string ActualDescription()
       {
-          string csDescr = m_bNoDescription ? string.Empty : m_csDescriptionText;
-          return csDescr;
+          return m_bNoDescription ? string.Empty : m_csDescriptionText;
       }
 
       #endregion
@@ -435,9 +433,8 @@ namespace obmeno.Geo
                clObmenoLine.Reverse(clVdDocument);
             }
 
-         Point3D clLastPoint = new Point3D(clObmenoLine.Polyline[
+         return new Point3D(clObmenoLine.Polyline[
                   clObmenoLine.Polyline.Count - 1]);
-         return clLastPoint;
       }
 
       public Point3D ReversePolylineToAppendToLine()
@@ -445,9 +442,8 @@ namespace obmeno.Geo
          if (m_obmenoCurrentLine == null) return null;
          m_obmenoCurrentLine.Reverse(m_clVdDocument);
 
-         Point3D clLastPoint = new Point3D(m_obmenoCurrentLine.Polyline[
+         return new Point3D(m_obmenoCurrentLine.Polyline[
                   m_obmenoCurrentLine.Polyline.Count - 1]);
-         return clLastPoint;
       }
 
       public CL_obmenoLine EndAppendToLine(CL_gtcXData clXData)
@@ -483,12 +479,10 @@ namespace obmeno.Geo
               int iDist = -1;
               bool bSame = true;
               Point3D clFußpunkt = new Point3D();
-              double dfDist = clObmenoLine.Polyline.Distance2D_EX(clMeasuredPoint, ref clFußpunkt,  out iDist, out bSame);
+              clObmenoLine.Polyline.Distance2D_EX(clMeasuredPoint, ref clFußpunkt,  out iDist, out bSame);
               bAtStart = iDist < clObmenoLine.Polyline.Count / 2;
               if (clObmenoLine.Polyline.Count==2)
               {
-                  double dfDist1 = clObmenoLine.Polyline[0].Distance2D(clFußpunkt);
-                  double dfDist2 = clObmenoLine.Polyline[1].Distance2D(clFußpunkt);
                   bAtStart = clObmenoLine.Polyline[0].Distance2D(clFußpunkt) < clObmenoLine.Polyline[1].Distance2D(clFußpunkt);
               }
 

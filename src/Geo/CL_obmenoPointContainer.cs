@@ -181,7 +181,7 @@ namespace obmeno.Geo
                 string csSymbolFilename = clPointSymbolCollection.FullFilenameByCode(m_ObmenoPoint.Attributes.Code);
 
                 m_ObmenoPoint.Draw(clVdDocument, 
-                                @csSymbolFilename, 
+                                csSymbolFilename, 
                                 csApplicationName, 
                                 csTheme);
             }
@@ -212,7 +212,7 @@ namespace obmeno.Geo
                         m_sPointSymbolFilename = clPointSymbolCollection.FullFilenameByCode(clObmenoPoint.Attributes.Code);
 
                     clObmenoPoint.Draw(clVdDocument,
-                                    @m_sPointSymbolFilename,
+                                    m_sPointSymbolFilename,
                                     csApplicationName,
                                     csTheme);
 
@@ -235,7 +235,7 @@ namespace obmeno.Geo
                     m_sPointSymbolFilename = clPointSymbolCollection.FullFilenameBySymbol(clObmenoPoint.Attributes.Symbol);
 
                 clObmenoPoint.Draw(clVdDocument,
-                                @m_sPointSymbolFilename,
+                                m_sPointSymbolFilename,
                                 csApplicationName,
                                 csTheme);
 

@@ -115,8 +115,7 @@ namespace obmeno.Geo
 
         public string ActualLayername(string csStandardLayername)
         {
-            string csOutLayername = m_bLayer_Auto ? csStandardLayername : m_csLayername;
-            return csOutLayername;
+            return m_bLayer_Auto ? csStandardLayername : m_csLayername;
         }
 
         // manage Description
@@ -142,8 +141,7 @@ namespace obmeno.Geo
 
         public string ActualDescription()
         {
-            string csOutDescription = m_bNoDescription ? string.Empty : m_csDescriptionText;
-            return csOutDescription;
+            return m_bNoDescription ? string.Empty : m_csDescriptionText;
         }
 
         public bool VerifyPointNo(string _csPointName, ref int _nStartIndex)

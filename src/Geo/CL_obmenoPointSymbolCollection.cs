@@ -277,8 +277,7 @@ namespace obmeno.Geo
                                                                 eOBMENO_XDataID eXDataID)
         {
             CL_obmenoPointSymbol clPointSymbol = GetItem(csCode);
-            VectorDraw.Professional.vdObjects.vdHandle hBlockInsert = Draw(m_vdDocument, clPoint, clPointSymbol, csPointNo, csLayername, csApplicationName, csTheme, eXDataID);
-            return hBlockInsert;
+            return Draw(m_vdDocument, clPoint, clPointSymbol, csPointNo, csLayername, csApplicationName, csTheme, eXDataID);
         }
 
 
@@ -288,8 +287,7 @@ namespace obmeno.Geo
         {
             CL_obmenoPointSymbol clPointSymbol = GetItem(csCode);
             string csLayer = string.IsNullOrWhiteSpace(csLayername) ? clPointSymbol.Layername : csLayername;
-            VectorDraw.Professional.vdObjects.vdHandle hBlockInsert = Draw(m_vdDocument, clPoint, clPointSymbol, csPointNo, csLayer, csApplicationName, csTheme, eOBMENO_XDataID.Point);
-            return hBlockInsert;
+            return Draw(m_vdDocument, clPoint, clPointSymbol, csPointNo, csLayer, csApplicationName, csTheme, eOBMENO_XDataID.Point);
         }
 
         public VectorDraw.Professional.vdObjects.vdHandle Draw(VectorDraw.Professional.vdObjects.vdDocument m_vdDocument,
@@ -297,21 +295,18 @@ namespace obmeno.Geo
                                                                 string csPointNo, string csApplicationName, string csTheme)
         {
             CL_obmenoPointSymbol clPointSymbol = GetItem(csCode);
-            VectorDraw.Professional.vdObjects.vdHandle hBlockInsert = Draw(m_vdDocument, clPoint, clPointSymbol, csPointNo, clPointSymbol.Layername, csApplicationName, csTheme, eOBMENO_XDataID.Point);
-            return hBlockInsert;
+            return Draw(m_vdDocument, clPoint, clPointSymbol, csPointNo, clPointSymbol.Layername, csApplicationName, csTheme, eOBMENO_XDataID.Point);
         }
         public VectorDraw.Professional.vdObjects.vdHandle DrawStandard(VectorDraw.Professional.vdObjects.vdDocument m_vdDocument,
                                                                 gtc.GEO.Point3D clPoint, string csPointNo, string csLayername, string csApplicationName, string csTheme)
         {
-            VectorDraw.Professional.vdObjects.vdHandle hBlockInsert = Draw(m_vdDocument, clPoint, this.DefaultSymbol, csPointNo, csLayername, csApplicationName, csTheme, eOBMENO_XDataID.Point);
-            return hBlockInsert;
+            return Draw(m_vdDocument, clPoint, this.DefaultSymbol, csPointNo, csLayername, csApplicationName, csTheme, eOBMENO_XDataID.Point);
         }
 
         public VectorDraw.Professional.vdObjects.vdHandle DrawStandard(VectorDraw.Professional.vdObjects.vdDocument m_vdDocument,
                                                                         gtc.GEO.Point3D clPoint, string csPointNo, string csApplicationName, string csTheme)
         {
-            VectorDraw.Professional.vdObjects.vdHandle hBlockInsert = Draw(m_vdDocument, clPoint, this.DefaultSymbol, csPointNo, this.DefaultSymbol.Layername, csApplicationName, csTheme, eOBMENO_XDataID.Point);
-            return hBlockInsert;
+            return Draw(m_vdDocument, clPoint, this.DefaultSymbol, csPointNo, this.DefaultSymbol.Layername, csApplicationName, csTheme, eOBMENO_XDataID.Point);
         }
 
 

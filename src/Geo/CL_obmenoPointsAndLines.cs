@@ -542,7 +542,7 @@ namespace obmeno.Geo
                 return false;
             }
 
-            bPointSelected = clPoint != null ? true : false;
+            bPointSelected = clPoint != null;
             if (clVdHndlFigure != null)
                 CL_gtcVDRAW.HighLightEntity(clVdDocument, clVdHndlFigure, true);
 
@@ -602,7 +602,7 @@ namespace obmeno.Geo
                 throw new Exception("Gewähltes Objekt nicht zulässig");
             }
 
-            bPointSelected = clPoint != null ? true : false;
+            bPointSelected = clPoint != null;
             if (VdHandleFigure != null)
                 CL_gtcVDRAW.HighLightEntity(clVdDocument, VdHandleFigure, true);
 
@@ -675,7 +675,6 @@ namespace obmeno.Geo
                 return false;
 
             List<CL_CSV_PointSymbolOut> clAusgabepunkte = new List<CL_CSV_PointSymbolOut>();
-            string csName = string.Empty;
 
             LINQtoCSV.CsvFileDescription clCsvFileDescription = new LINQtoCSV.CsvFileDescription
             {
@@ -720,7 +719,6 @@ namespace obmeno.Geo
                 return false;
 
             List<CL_CSV_PointSymbolOutComplett> clAusgabepunkte = new List<CL_CSV_PointSymbolOutComplett>();
-            string csName = string.Empty;
 
             LINQtoCSV.CsvFileDescription clCsvFileDescription = new LINQtoCSV.CsvFileDescription
             {

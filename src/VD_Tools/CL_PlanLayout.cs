@@ -121,9 +121,7 @@ namespace obmeno.VD_Tools
             {
                 double sp = TextHeight * 0.5;
                 double hOBMENO = WithOBMENO_Logo ? Math.Max(m_dHeightLogo + sp, HeightOfLegendTextLines) : 0.0;
-                double hLogo = WithLogo ? Math.Max(m_dHeightLogo + sp, hOBMENO) : hOBMENO;
-
-                return hLogo;
+                return WithLogo ? Math.Max(m_dHeightLogo + sp, hOBMENO) : hOBMENO;
             }
         }
 
@@ -145,8 +143,7 @@ namespace obmeno.VD_Tools
                 double hLegend = WithLine1 ? TextHeight * 1.5 : 0.0;
                 hLegend += WithLine2 ? TextHeight * 1.5 : 0.0;
                 hLegend += WithLine3 ? TextHeight * 0.75 * 1.5 : 0.0;
-                hLegend = Math.Max(hLegend, ActualHeightOfLogo);
-                return hLegend;
+                return Math.Max(hLegend, ActualHeightOfLogo);
             }
         }
 
@@ -219,7 +216,7 @@ namespace obmeno.VD_Tools
             if (bMapClient != null && WithLogo)
             {
                 h = (float)Logo_Height;
-                w = (float)((h / bMapClient.Size.Height) * bMapClient.Size.Width);
+                w = (h / bMapClient.Size.Height) * bMapClient.Size.Width;
 
                 x = (float)(fStartX_MM + Logo_PositionX);
                 clGraphics.DrawImage(bMapClient, x, y, w, h);

@@ -110,8 +110,7 @@ namespace obmeno.VD_Tools
 
             if (CL_gtcVDRAW.Is3DLineObject(clVdFigure))
             {
-                PolyLine3D clPoly3D = CL_gtcVDRAW.GetPolyVekFromEntity(clVdFigure, true);
-                return clPoly3D;
+                return CL_gtcVDRAW.GetPolyVekFromEntity(clVdFigure, true);
             }
             else
                 return null;
@@ -287,8 +286,7 @@ namespace obmeno.VD_Tools
         {
             clParameter.m_bDoLinksVomPolygon = !clParameter.m_bDoLinksVomPolygon;
 
-            vdHandle clHndFigure = CreatePoly3DOffset(clVdDocument, clParameter, out clPltPoly, clXData);
-            return clHndFigure;
+            return CreatePoly3DOffset(clVdDocument, clParameter, out clPltPoly, clXData);
         }
 
         public static vdHandle ChangeSidePoly3DOffset(vdDocument clVdDocument, CL_gtcPolyOffsetParameter clParameter, out PolyLine3D clPltPoly)
@@ -667,7 +665,7 @@ namespace obmeno.VD_Tools
 
 
             string csLine = string.Empty;
-            string csPointNo = string.Empty;;
+            string csPointNo = string.Empty;
             string csKzSymbol = string.Empty;
             Point3D clPoint = null;
             obmenoResult eSimaConResult = obmenoResult.Success;
