@@ -145,12 +145,6 @@ namespace obmeno.VD_Tools
                     bIsPoint = true;
                     return true;
                 }
-                
-                if (CL_gtcVDRAW.GetBlockRefInsertPosition(clVdFigure, out clPoint))
-                {
-                    bIsPoint = true;
-                    return true;
-                }
 
                 clVdFigure.HighLight = false;   // die vorher selektierte Figur wird wieder auf Normalansicht gesetzt
             }
@@ -193,11 +187,6 @@ namespace obmeno.VD_Tools
             {
                 clPolyline = CL_gtcVDRAW.GetPolyVekFromEntity(clVdFigure, true);
                 bIsPoint = false;
-                return true;
-            }
-            else if (CL_gtcVDRAW.GetBlockRefInsertPosition(clVdFigure, out clPoint))
-            {
-                bIsPoint = true;
                 return true;
             }
             else if (CL_gtcVDRAW.GetBlockRefInsertPosition(clVdFigure, out clPoint))
